@@ -1,0 +1,52 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Linq;
+using PHash;
+using Xunit;
+using static PHash.PerceptualHash;
+
+public class PHashTests
+{
+    private static Bitmap Draw()
+    {
+        var bitmap = new Bitmap(128, 96, PixelFormat.Format24bppRgb);
+        using (var graphics = Graphics.FromImage(bitmap))
+        {
+            graphics.FillRectangle(Brushes.White, 16, 24, 64, 48);
+            graphics.FillEllipse(Brushes.Gray, 64, 12, 42, 32);
+        }
+
+        return bitmap;
+    }
+
+    private static (int, int) Pair(CompareResult result) => (result.Index, result.Distance);
+
+    [Fact]
+    public void HammingDistanceCountsDifferingBits()
+    {
+        Assert.Equal(2, HammingDistance(0b1001, 0));
+        Assert.Equal(64, HammingDistance(ulong.MaxValue, 0));
+    }
+
+    [Fact]
+    public void FindBestAndFindNBestKeepEarliestOfEqualDistances()
+    {
+        var set = new ulong[] { 7, 2, 1 };
+        Assert.Equal((1, 1), Pair(FindBest(0, set)));
+        Assert.Equal((-1, 64), Pair(FindBest(0, new ulong[0])));
+        Assert.Equal(new[] { (1, 1), (2, 1), (0, 3), (-1, 64) }, FindNBest(4, 0, set).Select(Pair));
+        Assert.Equal(new[] { (1, 1) }, FindNBest(1, 0, set).Select(Pair));
+        Assert.Empty(FindNBest(0, 0, set));
+    }
+
+    [Fact]
+    public void DctHashKeepsResizedCopiesNearAndRotatedOnesFar()
+    {
+        var hash = new DctPerceptualHash();
+        ulong original = hash.Create(Draw());
+        var copy = new Bitmap(Draw(), 200, 150);
+        Assert.InRange(HammingDistance(original, hash.Create(copy)), 0, 4);
+        copy.RotateFlip(RotateFlipType.Rotate90FlipNone);
+        Assert.InRange(HammingDistance(original, hash.Create(copy)), 17, 64);
+    }
+}
