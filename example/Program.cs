@@ -20,3 +20,5 @@ foreach (var result in PerceptualHash.FindNBest(2, hashes[0], hashes.Skip(1).ToL
 {
     Console.WriteLine($"nearest {result.Index} {result.Distance}");
 }
+
+Console.WriteLine("corners " + string.Join(" ", new HarrisCornerDetector().GetCorners(images[0])));

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
@@ -48,5 +49,16 @@ public class PHashTests
         Assert.InRange(HammingDistance(original, hash.Create(copy)), 0, 4);
         copy.RotateFlip(RotateFlipType.Rotate90FlipNone);
         Assert.InRange(HammingDistance(original, hash.Create(copy)), 17, 64);
+    }
+
+    [Fact]
+    public void HarrisFindsTheFourCornersOfARectangleAndNoneOnBlank()
+    {
+        var bitmap = new Bitmap(64, 48, PixelFormat.Format24bppRgb);
+        var detector = new HarrisCornerDetector();
+        Assert.Empty(detector.GetCorners(bitmap));
+        Graphics.FromImage(bitmap).FillRectangle(Brushes.White, 10, 8, 30, 20);
+        var expected = new[] { new Point(10, 8), new Point(39, 8), new Point(10, 27), new Point(39, 27) };
+        Assert.Equal(expected, detector.GetCorners(bitmap), (a, b) => Math.Abs(a.X - b.X) <= 2 && Math.Abs(a.Y - b.Y) <= 2);
     }
 }
