@@ -4,23 +4,20 @@ using System.Drawing.Imaging;
 namespace PHash
 {
     /// <summary>
-    /// Sets bit i where DCT coefficient i, at frequencies 1 to 8 on each axis of the image averaged
-    /// down to 32x32, is above the median of the 64.
+    /// Sets bit i where DCT coefficient i of 32x32 equal blocks (frequencies 1 to 8) is above the median.
     /// </summary>
     public class DctPerceptualHash : PerceptualHash
     {
         public override ulong Create(BitmapData image)
         {
             float[,] gray = GrayImage.Read(image);
-            int height = gray.GetLength(0), width = gray.GetLength(1);
+            int height = (gray.GetLength(0) + 31) / 32 * 32, width = (gray.GetLength(1) + 31) / 32 * 32;
             var sum = new double[32, 32];
-            var count = new int[32, 32];
             for (int y = 0; y < height; y++)
             {
                 for (int x = 0; x < width; x++)
                 {
-                    sum[y * 32 / height, x * 32 / width] += gray[y, x];
-                    count[y * 32 / height, x * 32 / width]++;
+                    sum[y * 32 / height, x * 32 / width] += gray[y * gray.GetLength(0) / height, x * gray.GetLength(1) / width];
                 }
             }
 
@@ -31,7 +28,7 @@ namespace PHash
                 {
                     for (int x = 0; x < 32; x++)
                     {
-                        coefficients[i] += sum[y, x] / count[y, x] * Math.Cos((2 * y + 1) * (i / 8 + 1) * Math.PI / 64)
+                        coefficients[i] += sum[y, x] * Math.Cos((2 * y + 1) * (i / 8 + 1) * Math.PI / 64)
                             * Math.Cos((2 * x + 1) * (i % 8 + 1) * Math.PI / 64);
                     }
                 }

@@ -47,6 +47,7 @@ public class PHashTests
         ulong original = hash.Create(Draw());
         var copy = new Bitmap(Draw(), 200, 150);
         Assert.InRange(HammingDistance(original, hash.Create(copy)), 0, 4);
+        Assert.InRange(HammingDistance(original, hash.Create(new Bitmap(copy, 24, 18))), 0, 10);
         copy.RotateFlip(RotateFlipType.Rotate90FlipNone);
         Assert.InRange(HammingDistance(original, hash.Create(copy)), 17, 64);
     }
