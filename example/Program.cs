@@ -22,3 +22,4 @@ foreach (var result in PerceptualHash.FindNBest(2, hashes[0], hashes.Skip(1).ToL
 }
 
 Console.WriteLine("corners " + string.Join(" ", new HarrisCornerDetector().GetCorners(images[0])));
+Console.WriteLine("match " + new TemplateMatcher().IsMatch(images[0], images[1]));

@@ -62,4 +62,17 @@ public class PHashTests
         var expected = new[] { new Point(10, 8), new Point(39, 8), new Point(10, 27), new Point(39, 27) };
         Assert.Equal(expected, detector.GetCorners(bitmap), (a, b) => Math.Abs(a.X - b.X) <= 2 && Math.Abs(a.Y - b.Y) <= 2);
     }
+
+    [Fact]
+    public void TemplateMatcherScoresCropsOtherTemplatesAndOversizedOnes()
+    {
+        var matcher = new TemplateMatcher();
+        Bitmap picture = Draw(), crop = picture.Clone(new Rectangle(60, 10, 40, 30), picture.PixelFormat);
+        var other = new Bitmap(40, 30);
+        Graphics.FromImage(other).Clear(Color.FromArgb(64, 64, 64));
+        Assert.Equal(1f, matcher.IsMatch(picture, crop, 1));
+        Assert.InRange(matcher.IsMatch(picture, crop), 0.9f, 0.99f);
+        Assert.InRange(matcher.IsMatch(picture, other), 0f, 0.89f);
+        Assert.Equal(0f, matcher.IsMatch(crop, picture));
+    }
 }
