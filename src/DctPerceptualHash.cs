@@ -36,10 +36,11 @@ namespace PHash
 
             var sorted = (double[])coefficients.Clone();
             Array.Sort(sorted);
+            double median = (sorted[31] + sorted[32]) / 2;
             ulong hash = 0;
             for (int i = 0; i < 64; i++)
             {
-                if (coefficients[i] > (sorted[31] + sorted[32]) / 2)
+                if (coefficients[i] > median)
                 {
                     hash |= 1UL << i;
                 }
