@@ -127,9 +127,14 @@ namespace PHash
                                              ImageLockMode.ReadOnly,
                                              image.PixelFormat);
 
-            ulong value = Create(data);
-            image.UnlockBits(data);
-            return value;
+            try
+            {
+                return Create(data);
+            }
+            finally
+            {
+                image.UnlockBits(data);
+            }
         }
     }
 }
