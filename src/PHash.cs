@@ -72,9 +72,7 @@ namespace PHash
         {
             if (n == 1)
             {
-                var list1 = new List<CompareResult>();
-                list1.Add(FindBest(hash, set));
-                return list1;
+                return new List<CompareResult> { FindBest(hash, set) };
             }
 
             var best = new List<int>();
