@@ -53,10 +53,10 @@ namespace PHash
             int best = 64;
             for (int i = 0; i < set.Count; i++)
             {
-                int cd = HammingDistance(hash, set[i]);
-                if (cd < best)
+                int distance = HammingDistance(hash, set[i]);
+                if (distance < best)
                 {
-                    best = cd;
+                    best = distance;
                     index = i;
                 }
             }
