@@ -13,9 +13,14 @@ namespace PHash
         {
             BitmapData data = image.LockBits(new Rectangle(0, 0, image.Width, image.Height),
                                              ImageLockMode.ReadOnly, image.PixelFormat);
-            float[,] gray = Read(data);
-            image.UnlockBits(data);
-            return gray;
+            try
+            {
+                return Read(data);
+            }
+            finally
+            {
+                image.UnlockBits(data);
+            }
         }
 
         public static float[,] Read(BitmapData data)
